@@ -27,7 +27,7 @@ public class InventoryManager : MonoBehaviour
 
     // ------- НАСТРОЙКИ ВЫБРАСЫВАНИЯ И ССЫЛКИ -------
     [Header("=== НАСТРОЙКИ ВЫБРАСЫВАНИЯ ПРЕДМЕТОВ ===")]
-    [Tooltip("Префаб объекта с земли (у которого висит скрипт ItemPickup)")]
+    [Tooltip("Префаб объекта с земли (у которого висит скрипт ItemObject)")]
     public GameObject itemObjectPrefab;
     
     [Tooltip("Ссылка на Transform Алекса (игрока), чтобы спавнить предметы у его ног")]
@@ -396,9 +396,9 @@ public class InventoryManager : MonoBehaviour
         if (itemObjectPrefab != null && playerTransform != null)
         {
             GameObject spawnedObj = Instantiate(itemObjectPrefab, playerTransform.position, Quaternion.identity);
-            // The spawned prefab is expected to carry an ItemPickup; without it the object appears
+            // The spawned prefab is expected to carry an ItemObject; without it the object appears
             // but holds no item.
-            ItemPickup pickupScript = spawnedObj.GetComponent<ItemPickup>();
+            ItemObject pickupScript = spawnedObj.GetComponent<ItemObject>();
             if (pickupScript != null)
             {
                 pickupScript.itemData = item;

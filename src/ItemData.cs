@@ -1,5 +1,15 @@
 using UnityEngine;
 
+/// <summary>
+/// Item categories; each one's properties have their own header in ItemData.
+/// </summary>
+public enum ItemType
+{
+    Food,
+    LightSource,
+    Bottle
+}
+
 [CreateAssetMenu(fileName = "NewItem", menuName = "Inventory/Item Data")]
 public class ItemData : ScriptableObject
 {

@@ -51,7 +51,7 @@ public class ItemObject : MonoBehaviour
         UpdateVisuals();
     }
 
-    private void UpdateVisuals()
+    public void UpdateVisuals()
     {
         if (spriteRenderer != null && itemData != null && itemData.icon != null)
         {

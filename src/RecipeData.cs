@@ -21,3 +21,15 @@ public class RecipeData : ScriptableObject
     [Tooltip("Сколько штук создастся за один крафт")]
     public int resultAmount = 1;
 }
+
+/// <summary>
+/// One recipe input: the item and how many of it a craft uses up.
+/// </summary>
+[System.Serializable]
+public class Ingredient
+{
+    [Tooltip("Какой предмет нужен для крафта")]
+    public ItemData item;
+    [Tooltip("Сколько штук этого предмета уйдет в крафт")]
+    public int amount = 1;
+}
