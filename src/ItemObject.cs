@@ -43,6 +43,23 @@ public class ItemObject : MonoBehaviour
     }
 
     /// <summary>
+    /// The touching player takes what fits into the backpack; the rest stays lying here.
+    /// </summary>
+    private void OnTriggerStay2D(Collider2D other)
+    {
+        if (!CanPickup() || !other.CompareTag("Player") || InventoryManager.Instance == null) return;
+
+        int before = InventoryManager.Instance.GetItemCount(itemData);
+        InventoryManager.Instance.AddItem(itemData, amount);
+        int taken = InventoryManager.Instance.GetItemCount(itemData) - before;
+        if (taken <= 0) return;
+
+        amount -= taken;
+        if (NotificationManager.Instance != null) NotificationManager.Instance.ShowPickup(itemData.icon, taken);
+        if (amount <= 0) Destroy(gameObject);
+    }
+
+    /// <summary>
     /// Runs in the editor so the sprite follows changes to itemData without entering play mode.
     /// </summary>
     private void OnValidate()

@@ -12,6 +12,7 @@ public class MainMenu : MonoBehaviour
     /// </summary>
     public void StartGame()
     {
+        CheckpointManager.ResetCheckpointData();
         SceneManager.LoadScene(gameplaySceneName);
     }
 

@@ -25,6 +25,7 @@ public class MainMenuController : MonoBehaviour
     // Кнопка "Играть"
     public void PlayGame()
     {
+        CheckpointManager.ResetCheckpointData();
         SceneManager.LoadScene(gameplaySceneName);
     }
 
