@@ -109,6 +109,8 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Vector2 gravity = new Vector2(0f, -9.81f);
+        /// <summary>A project setting: whether queries (overlaps, raycasts) see trigger colliders.</summary>
+        public static bool queriesHitTriggers = true;
         internal static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
         internal static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
@@ -119,7 +121,8 @@ namespace UnityEngine
         }
 
         static List<Collider2D> Live() => EngineHost.Find<Collider2D>(false).Where(c => c.enabled).ToList();
-        static IEnumerable<Collider2D> Live(int layerMask) => Live().Where(c => (layerMask & 1 << c.gameObject.layer) != 0);
+        static IEnumerable<Collider2D> Live(int layerMask) =>
+            Live().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && (queriesHitTriggers || !c.isTrigger));
 
         static bool Overlap((Vector2 min, Vector2 max) a, (Vector2 min, Vector2 max) b) =>
             a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y;
@@ -257,6 +260,7 @@ namespace UnityEngine
             Array.Clear(LayerMask.names, 6, 26);
             Physics2D.ignored.Clear();
             Physics2D.touching.Clear();
+            Physics2D.queriesHitTriggers = true;
         }
     }
 }
