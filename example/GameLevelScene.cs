@@ -85,6 +85,7 @@ public static class GameLevelScene
         GameObject groundItemPrefab = GroundItem("GroundItem", null, 1, 0f);
         EngineHost.MarkPrefab(groundItemPrefab);
         GroundItem("Fat", Assets.Fat, 2, 3f);
+        GroundItem("MoreFat", Assets.Fat, 1, 4f);
         GroundItem("Rope", Assets.Rope, 2, 5f);
         GroundItem("Bandage", Assets.Bandage, 1, 6.5f);
 
@@ -270,7 +271,9 @@ public static class GameLevelScene
     static GameObject GroundItem(string name, ItemData item, int amount, float x)
     {
         GameObject go = Build.Thing(name, x, 0.2f, null, "Ignore Raycast");
-        go.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+        Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+        body.constraints = RigidbodyConstraints2D.FreezeRotation;
+        body.linearDamping = 3f;
         Build.Box(go, 0.4f, 0.4f);
         Build.Box(go, 0.8f, 0.8f, true);
         ItemObject itemObject = go.AddComponent<ItemObject>();

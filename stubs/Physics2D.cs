@@ -19,6 +19,7 @@ namespace UnityEngine
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public RigidbodyConstraints2D constraints;
         public float gravityScale = 1f;
+        public float linearDamping;
         public float mass = 1f;
 
         public Vector2 position
@@ -184,7 +185,7 @@ namespace UnityEngine
                 bool freezeX = (rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0;
                 bool freezeY = (rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0;
                 Vector2 v = rb.linearVelocity;
-                if (rb.bodyType == RigidbodyType2D.Dynamic) v += gravity * (rb.gravityScale * dt);
+                if (rb.bodyType == RigidbodyType2D.Dynamic) v = (v + gravity * (rb.gravityScale * dt)) / (1f + rb.linearDamping * dt);
                 if (freezeX) v.x = 0f;
                 if (freezeY) v.y = 0f;
                 rb.position += v * dt;
