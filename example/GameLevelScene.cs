@@ -87,7 +87,6 @@ public static class GameLevelScene
         GroundItem("Fat", Assets.Fat, 2, 3f);
         GroundItem("MoreFat", Assets.Fat, 1, 4f);
         GroundItem("Rope", Assets.Rope, 2, 5f);
-        GroundItem("Bandage", Assets.Bandage, 1, 6.5f);
 
         GameObject hint = Build.Thing("HintZone", 8f, 1f);
         Build.Box(hint, 1f, 3f, true);
@@ -225,6 +224,8 @@ public static class GameLevelScene
         inventory.chestSlots = Enumerable.Range(0, inventory.chestSlotCount).Select(i => new InventorySlot()).ToArray();
         inventory.chestSlots[0].item = Assets.Rope;
         inventory.chestSlots[0].amount = 1;
+        inventory.chestSlots[1].item = Assets.Bandage;
+        inventory.chestSlots[1].amount = 1;
         inventory.chestUIPanel = chestPanel.gameObject;
         inventory.chestLifeUISlots = chestDisplay.uiSlots.ToArray();
 

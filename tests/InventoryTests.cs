@@ -55,12 +55,13 @@ public class InventoryTests
     [Fact]
     public void PanelTogglesWithAFadeShowsSlotsAndDescriptions()
     {
-        Play.Do("hold d 2.4", "press tab");
+        Play.Do("hold d 3.6", "press e", "press tab");
         Assert.InRange(InventoryAlpha, 0.01f, 0.99f);
         Play.Do("wait 0.3");
         Assert.Equal(1f, InventoryAlpha);
         Assert.Equal(Assets.Fat.icon, Play.Named("Slot0_Icon").GetComponent<UnityEngine.UI.Image>().sprite);
         Assert.Equal("3", SlotCount("Slot0"));
+        Assert.Equal(Assets.FatCandle.icon, Play.Named("Slot2_Icon").GetComponent<UnityEngine.UI.Image>().sprite);
         Assert.Equal("", SlotCount("Slot2"));
 
         Play.Do("click Slot0");
@@ -86,9 +87,9 @@ public class InventoryTests
         Play.Do("drag ChestSlot0 Slot1");
         Assert.Equal(3, InventoryManager.Instance.slots[1].amount);
         Assert.Null(InventoryManager.Instance.chestSlots[0].item);
-        Play.Do("drag Slot2 Slot1");
+        Play.Do("drag Slot1 ChestSlot1");
         Assert.Equal(Assets.Bandage, InventoryManager.Instance.slots[1].item);
-        Assert.Equal(Assets.Rope, InventoryManager.Instance.slots[2].item);
+        Assert.Equal(3, InventoryManager.Instance.chestSlots[1].amount);
 
         Play.Do("drag Slot1 world");
         Assert.Equal(0, Play.Count(Assets.Bandage));
