@@ -139,4 +139,14 @@ public class InventoryTests
         Play.Do("wait 0.3", "press tab", "wait 0.3");
         Assert.Null(Play.Named("ChestPanel"));
     }
+
+    [Fact]
+    public void LeavingTheChestClosesAnInventoryOpenedWithTab()
+    {
+        Play.Do("hold d 6.7", "press tab", "wait 0.3");
+        Assert.NotNull(Play.Named("ChestPanel"));
+        Play.Do("hold d 1", "wait 0.3");
+        Assert.False(InventoryController.IsAnyInventoryOpen);
+        Assert.Null(Play.Named("ChestPanel"));
+    }
 }
