@@ -42,8 +42,6 @@ namespace UnityEngine.InputSystem
         public KeyControl digit4Key => this[Key.Digit4];
         public KeyControl leftArrowKey => this[Key.LeftArrow];
         public KeyControl rightArrowKey => this[Key.RightArrow];
-        public KeyControl upArrowKey => this[Key.UpArrow];
-        public KeyControl downArrowKey => this[Key.DownArrow];
     }
 }
 

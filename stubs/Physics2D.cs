@@ -20,7 +20,6 @@ namespace UnityEngine
         public RigidbodyConstraints2D constraints;
         public float gravityScale = 1f;
         public float linearDamping;
-        public float mass = 1f;
 
         public Vector2 position
         {
@@ -29,7 +28,7 @@ namespace UnityEngine
         }
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
-            linearVelocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
+            linearVelocity += force * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
 
         internal bool FrozenInPlace => (constraints & RigidbodyConstraints2D.FreezePosition) == RigidbodyConstraints2D.FreezePosition;
     }
