@@ -195,7 +195,7 @@ namespace UnityEngine
                 for (Type t = pair.Key.GetType(); t != typeof(Object); t = t.BaseType)
                     foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
                                                   System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly)
+                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly)
                             f.SetValue(pair.Value, Remap(f.GetValue(pair.Key)));
             }
         }
