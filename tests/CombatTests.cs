@@ -76,7 +76,6 @@ public class CombatTests
         Play.Teleport(rat.transform.position.x - 3f);
         Play.Do("wait 0.2");
         Assert.Equal(RatAI.RatState.Fleeing, rat.currentState);
-        Play.Do("press 1");
         Play.Pockets.ExtinguishCurrentLight();
         Play.Do("wait 2");
         Assert.Equal(RatAI.RatState.FleeResting, rat.currentState);
