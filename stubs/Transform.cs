@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Transform and RectTransform: a plain hierarchy where the parent's translation
-// and Z rotation carry over to the children. Not the engine.
+// Stand-in for UnityEngine.Transform and RectTransform: a plain hierarchy where the parent's translation,
+// scale and Z rotation carry over to the children. Not the engine.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,8 +15,8 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
-            set => localPosition = parentTransform == null ? value : value - parentTransform.position;
+            get => parentTransform == null ? localPosition : parentTransform.position + Vector3.Scale(parentTransform.lossyScale, localPosition);
+            set => localPosition = parentTransform == null ? value : Unscale(value - parentTransform.position, parentTransform.lossyScale);
         }
 
         public Quaternion rotation
@@ -59,6 +59,8 @@ namespace UnityEngine
             parentTransform.children.Remove(this);
             parentTransform.children.Add(this);
         }
+
+        static Vector3 Unscale(Vector3 v, Vector3 scale) => new Vector3(v.x / scale.x, v.y / scale.y, v.z / scale.z);
 
         internal Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 

@@ -47,6 +47,20 @@ public class CombatTests
     }
 
     [Fact]
+    public void KnifeFacingLeftStrikesOnTheLeft()
+    {
+        Play.Teleport(30.5f);
+        foreach (var (name, x) in new[] { ("Rat", 29.8f), ("AggressiveRat", 31.2f) })
+        {
+            Rat(name).transform.position = new Vector3(x, 0.2f);
+            Rat(name).enabled = false;
+        }
+        Play.Do("press a", "press f", "wait 0.3");
+        Assert.Equal(1, Play.Playing(SoundID.Rat_Hit));
+        Assert.True(Play.Private<float>(Rat("Rat"), "currentHealth") < Rat("Rat").maxHealth);
+    }
+
+    [Fact]
     public void RatRoamsItsPatrolThenChasesBitesAndDiesToTheKnife()
     {
         RatAI rat = Rat("Rat");
