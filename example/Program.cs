@@ -13,6 +13,8 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
+    static bool sceneLoaded;
+
     /// <summary>The project's settings and build list: 0 MainMenu, 1 GameLevel.</summary>
     public static void Register()
     {
@@ -22,13 +24,14 @@ public static class Program
         Assets.Make();
         EngineHost.AddScene("MainMenu", MainMenuScene.Create);
         EngineHost.AddScene("GameLevel", GameLevelScene.Create);
+        SceneManager.sceneLoaded += (scene, mode) => sceneLoaded = true;
     }
 
     public static void Main()
     {
         Register();
         SceneManager.LoadScene("MainMenu");
-        EngineHost.Frame();
+        Execute("wait 0.02");
         Console.WriteLine(Screen());
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
@@ -53,28 +56,34 @@ public static class Program
                     foreach (Key k in Keys()) EngineHost.Press(k);
                     EngineHost.Frame();
                     foreach (Key k in Keys()) EngineHost.Release(k);
-                    return true;
+                    break;
                 case "hold":
                     foreach (Key k in Keys()) EngineHost.Press(k);
                     EngineHost.Run(Number(2));
                     foreach (Key k in Keys()) EngineHost.Release(k);
-                    return true;
+                    break;
                 case "wait":
                     EngineHost.Run(Number(1));
-                    return true;
+                    break;
                 case "click":
                     EngineHost.Click(Named(words[1]));
                     EngineHost.Frame();
-                    return true;
+                    break;
                 case "drag":
                     EngineHost.Drag(Named(words[1]), words[2] == "world" ? null : Named(words[2]));
                     EngineHost.Frame();
-                    return true;
+                    break;
                 case "slider":
                     Named(words[1]).GetComponent<Slider>().value = Number(2);
                     EngineHost.Frame();
-                    return true;
+                    break;
+                default:
+                    return false;
             }
+            // A scene loads at the end of a frame; the screen shows it after the next one, which runs its Starts.
+            if (sceneLoaded) EngineHost.Frame();
+            sceneLoaded = false;
+            return true;
         }
         catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is NullReferenceException) { }
         return false;

@@ -28,7 +28,7 @@ public class MenuTests
         Assert.Equal("GameLevel", SceneManager.GetActiveScene().name);
         Play.Do("hold d 1");
         CheckpointManager.Instance.RespawnPlayer();
-        EngineHost.Frame();
+        Play.Do("wait 0.02");
         Assert.Equal(2, Play.Count(Assets.Fat));
 
         Play.Do("press escape", "click ExitToMenuButton", "click NewGameButton");

@@ -16,7 +16,7 @@ static class Play
         Program.Register();
         CheckpointManager.ResetCheckpointData();
         SceneManager.LoadScene(name);
-        EngineHost.Frame();
+        Do("wait 0.02");
     }
 
     public static void Do(params string[] commands)
