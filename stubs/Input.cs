@@ -7,17 +7,16 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None, Space, Enter, Tab, Escape, LeftArrow, RightArrow, UpArrow, DownArrow,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0
+        Space, Tab, Escape, LeftArrow, RightArrow,
+        A, D, E, F, Q, S, W, X, Z,
+        Digit1, Digit2, Digit3, Digit4
     }
 
     public sealed class KeyControl
     {
-        internal int pressedFrame = -1, releasedFrame = -1;
+        internal int pressedFrame = -1;
         public bool isPressed { get; internal set; }
         public bool wasPressedThisFrame => pressedFrame == Time.frameCount;
-        public bool wasReleasedThisFrame => releasedFrame == Time.frameCount;
     }
 
     public sealed class Keyboard
@@ -58,13 +57,12 @@ namespace UnityEngine
             k.pressedFrame = Time.frameCount + 1;
         }
 
-        /// <summary>Lets a key go; the next frame sees it as just released.</summary>
+        /// <summary>Lets a key go from the next frame on.</summary>
         public static void Release(Key key)
         {
             KeyControl k = Keyboard.current[key];
             if (!k.isPressed) return;
             k.isPressed = false;
-            k.releasedFrame = Time.frameCount + 1;
         }
 
         static void ResetInput() => Keyboard.current = new Keyboard();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's 2D physics: Rigidbody2D, box and circle colliders, FixedJoint2D, PlatformEffector2D,
+// Stand-in for UnityEngine's 2D physics: Rigidbody2D, box colliders, FixedJoint2D, PlatformEffector2D,
 // Physics2D queries on bounds and layer masks, trigger messages, and the layer table the host declares.
 // Plain axis-aligned code: no rotation, friction, or contacts between two moving bodies. Not the engine.
 using System;
@@ -42,7 +42,6 @@ namespace UnityEngine
 
     public abstract class Collider2D : Behaviour
     {
-        public Vector2 offset;
         public bool isTrigger;
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
@@ -61,7 +60,7 @@ namespace UnityEngine
         internal (Vector2 min, Vector2 max) Box()
         {
             Vector3 s = transform.lossyScale;
-            Vector2 center = (Vector2)transform.position + new Vector2(offset.x * s.x, offset.y * s.y);
+            Vector2 center = transform.position;
             Vector2 half = HalfSize(new Vector3(Math.Abs(s.x), Math.Abs(s.y), 1f));
             return (center - half, center + half);
         }
@@ -71,12 +70,6 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
         internal override Vector2 HalfSize(Vector3 s) => new Vector2(size.x * s.x, size.y * s.y) / 2f;
-    }
-
-    public sealed class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal override Vector2 HalfSize(Vector3 s) => Vector2.one * (radius * Math.Max(s.x, s.y));
     }
 
     public sealed class FixedJoint2D : Behaviour
