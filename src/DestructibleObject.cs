@@ -10,6 +10,9 @@ public class DestructibleObject : MonoBehaviour
     [Tooltip("Сколько урона выдержит объект, прежде чем развалится")]
     public float health = 3f;
 
+    /// <summary>
+    /// One knife hit: takes the damage with a knock, and breaks the object at zero health.
+    /// </summary>
     public void TakeDamage(float damage)
     {
         health -= damage;

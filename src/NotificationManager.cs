@@ -22,6 +22,9 @@ public class NotificationManager : MonoBehaviour
         else Destroy(gameObject);
     }
 
+    /// <summary>
+    /// Shows "+amount" for the item, or adds it to the toast already showing that sprite.
+    /// </summary>
     public void ShowPickup(Sprite itemSprite, int amount)
     {
         if (notificationPrefab == null || notificationContainer == null) return;

@@ -93,7 +93,7 @@ public class WorldChest : MonoBehaviour
 
             // Leaving the zone closes the inventory, so the chest panel cannot stay open away from
             // the chest.
-            if (InventoryController.IsAnyInventoryOpen && InventoryController.Instance != null)
+            if (InventoryController.Instance != null)
             {
                 InventoryController.Instance.CloseInventoryIfOpen();
             }
