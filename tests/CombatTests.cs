@@ -78,8 +78,11 @@ public class CombatTests
         Assert.True(Play.Private<bool>(rat, "isDead"));
         Assert.Equal(1, Play.Playing(SoundID.Rat_Death));
         Assert.Contains("Выживший.", Popup);
-        Play.Do("wait 3.6");
+        Play.Do("wait 3");
+        Assert.InRange(rat.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f);
+        Play.Do("wait 0.6");
         Assert.Null(Play.Named("Rat"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Stats_RatsKilled"));
     }
 
     [Fact]
@@ -120,18 +123,6 @@ public class CombatTests
         InventoryManager.Instance.AddItem(Assets.WaxCandle, 1);
         Play.Do("press 3", "wait 0.3");
         Assert.Equal(rat.willPursuePlayer ? RatAI.RatState.Stalking : RatAI.RatState.Fleeing, rat.currentState);
-    }
-
-    [Fact]
-    public void DeadRatFadesOutAndCountsAKill()
-    {
-        RatAI rat = Rat("Rat");
-        rat.TakeDamage(5f);
-        Play.Do("wait 3");
-        Assert.InRange(rat.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f);
-        Play.Do("wait 1");
-        Assert.Null(Play.Named("Rat"));
-        Assert.Equal(1, PlayerPrefs.GetInt("Stats_RatsKilled"));
     }
 
     [Fact]

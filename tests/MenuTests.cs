@@ -25,15 +25,18 @@ public class MenuTests
     public void NewGameLoadsTheLevelWithoutTheLastRunsInventory()
     {
         Play.Do("click PlayButton");
-        Assert.Equal("GameLevel", SceneManager.GetActiveScene().name);
-        Play.Do("hold d 1");
-        CheckpointManager.Instance.RespawnPlayer();
-        Play.Do("wait 0.02");
-        Assert.Equal(2, Play.Count(Assets.Fat));
+        foreach (string newGame in new[] { "NewGameButton", "PlayButton" })
+        {
+            Assert.Equal("GameLevel", SceneManager.GetActiveScene().name);
+            Play.Do("hold d 1");
+            CheckpointManager.Instance.RespawnPlayer();
+            Play.Do("wait 0.02");
+            Assert.Equal(2, Play.Count(Assets.Fat));
 
-        Play.Do("press escape", "click ExitToMenuButton", "click NewGameButton");
-        Assert.Equal("GameLevel", SceneManager.GetActiveScene().name);
-        Assert.Equal(0, Play.Count(Assets.Fat));
+            Play.Do("press escape", "click ExitToMenuButton", "click " + newGame);
+            Assert.Equal("GameLevel", SceneManager.GetActiveScene().name);
+            Assert.Equal(0, Play.Count(Assets.Fat));
+        }
     }
 
     [Fact]
@@ -51,7 +54,7 @@ public class MenuTests
     {
         Play.Do("click SettingsButton", "wait 1.5", "click SettingsBackButton");
         Assert.Equal(1, Play.Playing(SoundID.UI_ButtonClick));
-        Assert.True(AudioManager.Instance == null);
+        Assert.True(Play.Find<LocalMenuUIListener>().GetComponent<AudioSource>().isPlaying);
     }
 
     [Fact]
