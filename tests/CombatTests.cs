@@ -7,6 +7,18 @@ public class CombatTests
     public CombatTests() => Play.Scene("GameLevel");
 
     static RatAI Rat(string name) => Play.Named(name).GetComponent<RatAI>();
+
+    /// <summary>Sets the player down by the bin, with both rats held still on the floor at the given x.</summary>
+    static void StandBesideStillRats(float ratX, float aggressiveRatX)
+    {
+        Play.Teleport(30.5f);
+        foreach (var (name, x) in new[] { ("Rat", ratX), ("AggressiveRat", aggressiveRatX) })
+        {
+            Rat(name).transform.position = new Vector3(x, 0.2f);
+            Rat(name).enabled = false;
+        }
+    }
+
     static string Popup => Play.Named("AchievementPopup") != null ? AchievementManager.Instance.popupText.text : null;
 
     [Fact]
@@ -35,12 +47,7 @@ public class CombatTests
     [Fact]
     public void KnifeHitsOnlyTheNearestTargets()
     {
-        Play.Teleport(30.5f);
-        foreach (var (name, x) in new[] { ("Rat", 31.2f), ("AggressiveRat", 31.4f) })
-        {
-            Rat(name).transform.position = new Vector3(x, 0.2f);
-            Rat(name).enabled = false;
-        }
+        StandBesideStillRats(31.2f, 31.4f);
         Play.Do("press f", "wait 0.3");
         Assert.Equal(2, Play.Playing(SoundID.Rat_Hit));
         Assert.Equal(3f, Play.Find<DestructibleObject>().health);
@@ -49,12 +56,7 @@ public class CombatTests
     [Fact]
     public void KnifeFacingLeftStrikesOnTheLeft()
     {
-        Play.Teleport(30.5f);
-        foreach (var (name, x) in new[] { ("Rat", 29.8f), ("AggressiveRat", 31.2f) })
-        {
-            Rat(name).transform.position = new Vector3(x, 0.2f);
-            Rat(name).enabled = false;
-        }
+        StandBesideStillRats(29.8f, 31.2f);
         Play.Do("press a", "press f", "wait 0.3");
         Assert.Equal(1, Play.Playing(SoundID.Rat_Hit));
         Assert.True(Play.Private<float>(Rat("Rat"), "currentHealth") < Rat("Rat").maxHealth);
