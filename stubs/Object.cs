@@ -75,7 +75,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
 
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
