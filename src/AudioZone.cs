@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.Audio;
 
 /// <summary>
-/// Entering the zone sets the ambient mixer parameter in decibels; leaving the zone does not
+/// Entering the zone sets its own mixer parameter, AmbientZoneVol, in decibels: it stacks on the
+/// player's AmbientVol from the settings slider instead of overwriting it. Leaving the zone does not
 /// restore it.
 /// </summary>
 public class AudioZone : MonoBehaviour
@@ -17,7 +18,7 @@ public class AudioZone : MonoBehaviour
         if (collision.CompareTag("Player"))
         {
             // Плавно (или резко) меняем громкость эмбиента в микшере
-            mixer.SetFloat("AmbientVol", ambientVolumeInZone);
+            mixer.SetFloat("AmbientZoneVol", ambientVolumeInZone);
         }
     }
 }

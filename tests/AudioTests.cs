@@ -79,10 +79,13 @@ public class AudioTests
     }
 
     [Fact]
-    public void EnteringTheQuietZoneSetsTheAmbientVolume()
+    public void EnteringTheQuietZoneSetsItsVolumeAndKeepsTheSliderSetting()
     {
-        Play.Do("hold d 8");
-        Assert.True(Assets.Mixer.GetFloat("AmbientVol", out float volume));
-        Assert.Equal(-40f, volume);
+        Play.Scene("MainMenu");
+        Play.Do("click SettingsButton", "slider AmbientSlider 0", "click SettingsBackButton", "click PlayButton", "hold d 8");
+        Assert.True(Assets.Mixer.GetFloat("AmbientZoneVol", out float zone));
+        Assert.Equal(-40f, zone);
+        Assert.True(Assets.Mixer.GetFloat("AmbientVol", out float ambient));
+        Assert.Equal(-80f, ambient);
     }
 }
