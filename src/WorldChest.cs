@@ -86,14 +86,15 @@ public class WorldChest : MonoBehaviour
 
             if (interactionHintUI != null) interactionHintUI.SetActive(false);
             
-            if (MobileInteractionHUD.Instance != null)
+            // The shared button and the inventory stay while an overlapping chest entered later holds the zone.
+            if (MobileInteractionHUD.Instance != null && activeChestZone == null)
             {
                 MobileInteractionHUD.Instance.HideActionButton(); // Гасим кнопку
             }
 
-            // Leaving the zone closes the inventory, so the chest panel cannot stay open away from
-            // the chest.
-            if (InventoryController.Instance != null)
+            // Leaving the active chest's zone closes the inventory, so the chest panel cannot stay
+            // open away from the chest.
+            if (InventoryController.Instance != null && activeChestZone == null)
             {
                 InventoryController.Instance.CloseInventoryIfOpen();
             }

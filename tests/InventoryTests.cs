@@ -149,4 +149,14 @@ public class InventoryTests
         Assert.False(InventoryController.IsAnyInventoryOpen);
         Assert.Null(Play.Named("ChestPanel"));
     }
+
+    [Fact]
+    public void LeavingOneOfTwoOverlappingChestsKeepsTheOthersButtonAndPanel()
+    {
+        Build.Box(Build.Thing("SecondChest", 22f, 0.5f), 3f, 2f, true).gameObject.AddComponent<WorldChest>();
+        Play.Do("hold d 6.9", "press tab", "hold d 0.4", "wait 0.3");
+        Assert.True(InventoryController.IsAnyInventoryOpen);
+        Assert.NotNull(Play.Named("ChestPanel"));
+        Assert.NotNull(Play.Named("ActionButton"));
+    }
 }
