@@ -48,8 +48,8 @@ public class PlayerCombat : MonoBehaviour
 
     private void Update()
     {
-        // Запрещаем атаковать, если мы мертвы
-        if (movement != null && movement.IsDead) return;
+        // Запрещаем атаковать, если мы мертвы или игра на паузе
+        if ((movement != null && movement.IsDead) || Time.timeScale == 0f) return;
 
         // Проверяем нажатие через Input System
         if (Time.time >= nextAttackTime && Keyboard.current != null && Keyboard.current[attackKey].wasPressedThisFrame)

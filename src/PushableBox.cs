@@ -58,6 +58,11 @@ public class PushableBox : MonoBehaviour
     /// </summary>
     private string currentAnimationState = ""; 
 
+    /// <summary>
+    /// Frame of the last release, so the same E press cannot grab another crate beside this one.
+    /// </summary>
+    private static int releaseFrame = -1;
+
     void Start()
     {
         boxRb = GetComponent<Rigidbody2D>();
@@ -92,8 +97,9 @@ public class PushableBox : MonoBehaviour
             if (isGrabbed)
             {
                 SetGrabbed(false);
+                releaseFrame = Time.frameCount;
             }
-            else if (isPlayerNearby && playerMovement != null && !playerMovement.isPushingBox)
+            else if (isPlayerNearby && playerMovement != null && !playerMovement.isPushingBox && releaseFrame != Time.frameCount)
             {
                 SetGrabbed(true);
             }
@@ -282,8 +288,10 @@ public class PushableBox : MonoBehaviour
 
             if (!isGrabbed)
             {
-                PlayerThoughts thoughts = collision.GetComponent<PlayerThoughts>() ??
-                                          collision.GetComponentInChildren<PlayerThoughts>();
+                PlayerThoughts thoughts = collision.GetComponent<PlayerThoughts>();
+                // Checked with ==, not ??: in the editor a missing component is a placeholder that
+                // only == counts as null.
+                if (thoughts == null) thoughts = collision.GetComponentInChildren<PlayerThoughts>();
 
                 if (thoughts != null)
                 {

@@ -941,11 +941,12 @@ public class RatAI : MonoBehaviour
                 }
                 else if (currentState == RatState.Chasing || currentState == RatState.LedgeBackingOff)
                 {
-                    // When the player is up high, the rat turns its search direction instead of
-                    // backing off.
+                    // When the player is up high, the rat turns away from the wall and searches
+                    // instead of backing off.
                     if (yDistToPlayer > maxNormalAttackHeight)
                     {
                         searchDirection = -moveDirection;
+                        currentDirection = searchDirection;
                         searchTimer = Random.Range(1.5f, 2.5f);
                     }
                     else if (wallRetryCount < 2)
