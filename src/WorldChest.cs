@@ -86,7 +86,8 @@ public class WorldChest : MonoBehaviour
 
             if (interactionHintUI != null) interactionHintUI.SetActive(false);
             
-            // The shared button and the inventory stay while an overlapping chest entered later holds the zone.
+            // The shared button and the inventory stay while an overlapping chest entered later
+            // holds the zone.
             if (MobileInteractionHUD.Instance != null && activeChestZone == null)
             {
                 MobileInteractionHUD.Instance.HideActionButton(); // Гасим кнопку
