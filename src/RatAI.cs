@@ -949,7 +949,7 @@ public class RatAI : MonoBehaviour
                         currentDirection = searchDirection;
                         searchTimer = Random.Range(1.5f, 2.5f);
                     }
-                    else if (wallRetryCount < 2)
+                    else if (wallRetryCount < MAX_WALL_RETRIES)
                     {
                         wallRetryCount++;
                         backoffTimer = ledgeBackoffDuration;
