@@ -896,15 +896,15 @@ public class RatAI : MonoBehaviour
 
         float checkOffset = 0.2f * moveDirection; 
         
-        Vector2 penFeetOrigin = (Vector2)transform.position + new Vector2(checkOffset, 0.1f);
-        Vector2 penShinOrigin = (Vector2)transform.position + new Vector2(checkOffset, 0.5f);
-        Vector2 penChestOrigin = (Vector2)transform.position + new Vector2(checkOffset, 1.1f);
+        Vector2 feetOrigin = (Vector2)transform.position + new Vector2(checkOffset, 0.1f);
+        Vector2 shinOrigin = (Vector2)transform.position + new Vector2(checkOffset, 0.5f);
+        Vector2 chestOrigin = (Vector2)transform.position + new Vector2(checkOffset, 1.1f);
         
         Vector2 direction = new Vector2(moveDirection, 0f);
 
-        RaycastHit2D hitLow = Physics2D.Raycast(penFeetOrigin, direction, obstacleCheckDist, obstacleLayer);
-        RaycastHit2D hitMidLow = Physics2D.Raycast(penShinOrigin, direction, obstacleCheckDist, obstacleLayer);
-        RaycastHit2D hitHigh = Physics2D.Raycast(penChestOrigin, direction, obstacleCheckDist, obstacleLayer);
+        RaycastHit2D hitLow = Physics2D.Raycast(feetOrigin, direction, obstacleCheckDist, obstacleLayer);
+        RaycastHit2D hitMidLow = Physics2D.Raycast(shinOrigin, direction, obstacleCheckDist, obstacleLayer);
+        RaycastHit2D hitHigh = Physics2D.Raycast(chestOrigin, direction, obstacleCheckDist, obstacleLayer);
 
         bool hitsStepOrLedge = hitLow.collider != null || hitMidLow.collider != null;
         bool hitsATallWall = hitHigh.collider != null;
