@@ -560,7 +560,7 @@ public class RatAI : MonoBehaviour
                 // still running.
                 if (aggroCooldownTimer > 0f)
                 {
-                    CustomAggroReset(); 
+                    ResetAggroCooldown(); 
                 }
 
                 SetState(RatState.Chasing);
@@ -597,7 +597,7 @@ public class RatAI : MonoBehaviour
         }
     }
 
-    private void CustomAggroReset()
+    private void ResetAggroCooldown()
     {
         aggroCooldownTimer = 0f;
     }
