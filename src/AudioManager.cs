@@ -254,7 +254,7 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-    private System.Collections.IEnumerator FadeOutRoutine(AudioSource source, float duration)
+    private IEnumerator FadeOutRoutine(AudioSource source, float duration)
     {
         float startVolume = source.volume;
         while (source.volume > 0)
